@@ -1,0 +1,529 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+public class FileManager : MonoBehaviour
+{
+    static string inc = @"\input{../Informe/Header.tex}";
+    static string begin = @"\begin{document}";
+    static string end = @"\end{document}";
+    private List<string> folders = new List<string>();
+    private List<bool> beginState = new List<bool>();
+    public string path = "";
+
+    void Start()
+    {
+    }
+
+    public bool SetPath(string path_)
+    {
+        if(Directory.Exists(path_+ @"\Informe") && Directory.Exists(path_ + @"\Ejercicio-N"))
+        {
+            path = path_;
+            folders.Clear();
+            beginState.Clear();
+            return true;
+        }
+        return false;
+    }
+
+    public void SearchFolders()
+    {
+        foreach (var item in Directory.GetDirectories(path))
+        {
+            if(CheckValidFolder(item))
+            {
+                folders.Add(item);
+                beginState.Add(CheckBeginDocState(item));
+            }
+        }
+    }
+
+    private bool CheckBeginDocState(string name)
+    {
+        StreamReader virdpooRead = File.OpenText(name + name.Substring(path.Length) + ".tex");
+        string line;
+        while ((line = virdpooRead.ReadLine()) != null)
+        {
+            if (line.Contains("begin{document}"))
+            {
+                virdpooRead.Close();
+                return true;
+            }
+        }
+        virdpooRead.Close();
+        return false;
+    }
+
+    private bool CheckValidFolder(string dummy)
+    {
+        string ignore1 = path + @"\.idea";
+        string ignore2 = path + @"\Informe";
+        string ignore3 = path + @"\Ejercicio-N";
+
+        if(dummy == ignore1 || dummy == ignore2 || dummy == ignore3)
+        {
+            return false;
+        }
+        return true;
+    }
+
+    public bool SetBeginDocOn(string name_)
+    {
+        string atePath = path + @"\" + name_;
+        int indx = folders.IndexOf(atePath);
+        if(indx != -1  && !beginState[indx])
+        {
+            string atePathFile = atePath + atePath.Substring(path.Length) +".tex";
+            string athePathTemp = atePath + atePath.Substring(path.Length) + "temp.tex";
+
+            using (StreamWriter outputFile = File.AppendText(athePathTemp))
+            {
+                using (StreamReader virdpooRead = File.OpenText(atePathFile))
+                {
+                    string line;
+                    while ((line = virdpooRead.ReadLine()) != null)
+                    {
+                        /* File header begin io fold*/
+                        if (line.Contains(inc))
+                        {
+                            outputFile.WriteLine(inc); /* Fold file*/
+                            line = virdpooRead.ReadLine();
+                            outputFile.WriteLine(line); /* Skip line*/
+                        }
+                        else if(line.Contains(begin))
+                        {
+                            outputFile.WriteLine(begin); /* Fold file begin */
+                            line = virdpooRead.ReadLine();
+                            outputFile.WriteLine(line); /* Skip line*/
+                        }
+                        else if (line.Contains(end))
+                        {
+                            outputFile.WriteLine(end); /* Fold file end*/
+                        }
+                        else
+                        {
+                            outputFile.WriteLine(line);
+                        }
+                    }
+                }
+            }
+            File.Delete(atePathFile);
+            File.Move(athePathTemp, atePathFile);
+
+            beginState[indx] = true;
+
+            string athePathMainFile = path + @"\Informe\Informe.tex";
+            string athePathTempMain = path + @"\Informe\tempI.tex";
+
+            using (StreamWriter outputFile = File.AppendText(athePathTempMain))
+            {
+                using (StreamReader virdpooRead = File.OpenText(athePathMainFile))
+                {
+                    string thePrevLine = virdpooRead.ReadLine();
+                    string aLine= "";
+                    while (thePrevLine != null && (aLine = virdpooRead.ReadLine()) != null)
+                    {
+                        if(aLine.Contains(@"\input{../" + name_ + "/" + name_ + ".tex}"))
+                        {
+                            outputFile.WriteLine("%" + thePrevLine); /* Comment file*/
+                            thePrevLine = aLine;
+                            aLine = virdpooRead.ReadLine(); /* Comment lines*/
+                        }
+
+                        if(thePrevLine.Contains(@"\input{../" + name_ + "/" + name_ + ".tex}"))
+                        {
+                            
+                            outputFile.WriteLine(@"%\input{../" + name_ + "/" + name_ + ".tex}"); /* Fold file*/
+                        }
+                        else
+                        {
+                            outputFile.WriteLine(thePrevLine);
+                        }
+                        thePrevLine = aLine;
+                    }
+                    outputFile.WriteLine(thePrevLine); /* Last line */
+                }
+            }
+            File.Delete(athePathMainFile);
+            File.Move(athePathTempMain, athePathMainFile);
+            return true;
+        }
+        return false;
+    }
+
+    public bool SetBeginDocOff(string name_)
+    {
+        string atePath = path + @"\" + name_;
+        int indx = folders.IndexOf(atePath);
+        if (indx != -1  && beginState[indx])
+        {
+            string atePathFile = atePath + atePath.Substring(path.Length) +".tex";
+            string athePathTemp = atePath + atePath.Substring(path.Length) + "temp.tex";
+
+            using (StreamWriter outputFile = File.AppendText(athePathTemp))
+            {
+                using (StreamReader virdpooRead = File.OpenText(atePathFile))
+                {
+                    string line;
+                    while ((line = virdpooRead.ReadLine()) != null)
+                    {
+                        /* File header begin io fold*/
+                        if (line.Contains(inc))
+                        {
+                            outputFile.WriteLine("%" + inc); /* Fold file*/
+                            line = virdpooRead.ReadLine();
+                            outputFile.WriteLine(line); /* Skip line*/
+                        }else if(line.Contains(begin))
+                        {
+                            outputFile.WriteLine("%" + begin); /* Fold file begin */
+                            line = virdpooRead.ReadLine();
+                            outputFile.WriteLine(line); /* Skip line*/
+                        }else if (line.Contains(end))
+                        {
+                            outputFile.WriteLine("%" + end); /* Fold file end*/
+                        }
+                        else
+                        {
+                            outputFile.WriteLine(line);
+                        }
+                    }
+                }
+            }
+            File.Delete(atePathFile);
+            File.Move(athePathTemp, atePathFile);
+
+            beginState[indx] = false;
+
+            string athePathMainFile = path + @"\Informe\Informe.tex";
+            string athePathTempMain = path + @"\Informe\tempI.tex";
+
+            using (StreamWriter outputFile = File.AppendText(athePathTempMain))
+            {
+                using (StreamReader virdpooRead = File.OpenText(athePathMainFile))
+                {
+                    string thePrevLine = virdpooRead.ReadLine();
+                    string aLine= "";
+                    while (thePrevLine != null && (aLine = virdpooRead.ReadLine()) != null)
+                    {
+                        if(aLine.Contains(@"\input{../" + name_ + "/" + name_ + ".tex}"))
+                        {
+                            outputFile.WriteLine(thePrevLine.Substring(1)); /* Uncomment file*/
+                            thePrevLine = aLine;
+                            aLine = virdpooRead.ReadLine(); /* Uncomment lines*/
+                        }
+
+                        if(thePrevLine.Contains(@"\input{../" + name_ + "/" + name_ + ".tex}"))
+                        {
+                            outputFile.WriteLine(@"\input{../" + name_ + "/" + name_ + ".tex}"); /* Remove line from fold*/
+                        }
+                        else
+                        {
+                            outputFile.WriteLine(thePrevLine);
+                        }
+                        thePrevLine = aLine;
+                    }
+                    outputFile.WriteLine(thePrevLine); /* Last line */
+                }
+            }
+            File.Delete(athePathMainFile);
+            File.Move(athePathTempMain, athePathMainFile);
+            return true;
+        }
+        return false;
+    }
+
+    public bool CreateNewSection(string name)
+    {
+        if(!Directory.Exists(path+ @"\" + name))
+        {
+            Directory.CreateDirectory(path+ @"\" + name);
+            Directory.CreateDirectory(path+ @"\" + name + @"\Imagenes"+name);
+
+            string atePath = path + @"\Ejercicio-N\Ejercicio-N.tex";
+            string atePathImg = path + @"\Ejercicio-N\ImagenesEjercicioN\pend.jpg"; /* Base test folder*/
+
+            string atePathIn = path + @"\" + name + @"\"+name+".tex";
+            string atePathImgIn = path + @"\" + name + @"\Imagenes" + name + @"\pend.jpg";
+
+            File.Copy(atePath, atePathIn);
+            File.Copy(atePathImg, atePathImgIn);
+
+            folders.Add(path + @"\" + name);
+            beginState.Add(true);
+
+            /* Edit preamble of main file*/
+
+            string atePathPreamble = path + @"\Informe\Header.tex";
+            string athePathTempPrm = path + @"\Informe\temp.tex";
+
+            using (StreamWriter outputFile = File.AppendText(athePathTempPrm))
+            {
+                using (StreamReader virdpooRead = File.OpenText(atePathPreamble))
+                {
+                    string line;
+                    while ((line = virdpooRead.ReadLine()) != null)
+                    {
+                        /* File header begin io fold*/
+                        if (line.Contains("graphicspath"))
+                        {
+                            outputFile.WriteLine(line.Substring(0, line.Length-1) + @"{../" + name + @"/}}"); /* Fold file*/
+                        }
+                        else
+                        {
+                            outputFile.WriteLine(line);
+                        }
+                    }
+                }
+            }
+            File.Delete(atePathPreamble);
+            File.Move(athePathTempPrm, atePathPreamble);
+
+            /* Edit main document*/
+
+            string athePathMainFile = path + @"\Informe\Informe.tex";
+            string athePathTempMain = path + @"\Informe\temp.tex";
+
+            using (StreamWriter outputFile = File.AppendText(athePathTempMain))
+            {
+                using (StreamReader virdpooRead = File.OpenText(athePathMainFile))
+                {
+                    string line;
+                    while ((line = virdpooRead.ReadLine()) != null)
+                    {
+                        /* File header begin io fold*/
+                        if (line != end) 
+                        {
+                            outputFile.WriteLine(line); /* Fold file*/
+                        }
+                        else /* End document -> previous line*/
+                        {
+                            outputFile.WriteLine(@"%\section{" + name + "}"); /* Fold file*/
+                            outputFile.WriteLine(@"%\input{../" + name + @"/" + name + ".tex}"); /* Fold file*/
+                            outputFile.WriteLine("");
+                            outputFile.WriteLine(line); /* Skip line*/
+                        }
+                    }
+                }
+            }
+            File.Delete(athePathMainFile);
+            File.Move(athePathTempMain, athePathMainFile);
+
+            return true;
+        }
+        return false;
+    }
+
+    public bool DeleteSection(string name)
+    {
+        if (Directory.Exists(path + @"\" + name))
+        {
+            int indx = folders.IndexOf(path + @"\" + name);
+            folders.RemoveRange(indx,1);
+            beginState.RemoveRange(indx,1);
+
+            Directory.Delete(path + @"\" + name,true);
+
+            /* Edit preamble of main file*/
+            string atePathPreamble = path + @"\Informe\Header.tex";
+            string athePathTempPrm = path + @"\Informe\temp.tex";
+
+            using (StreamWriter outputFile = File.AppendText(athePathTempPrm))
+            {
+                using (StreamReader virdpooRead = File.OpenText(atePathPreamble))
+                {
+                    string line;
+                    while ((line = virdpooRead.ReadLine()) != null)
+                    {
+                        /* File header begin io fold*/
+                        if (line.Contains("graphicspath"))
+                        {
+                            string[] victoria = new string[] { "{../" + name + "/}" };
+                            string result = "";
+
+                            foreach (string aa in line.Split(victoria,StringSplitOptions.None))
+                            {
+                                result += aa;
+                            }
+                            outputFile.WriteLine(result); /* Fold file*/
+                        }
+                        else
+                        {
+                            outputFile.WriteLine(line);
+                        }
+                    }
+                }
+            }
+            File.Delete(atePathPreamble);
+            File.Move(athePathTempPrm, atePathPreamble);
+
+            /* Edit main document*/
+            string athePathMainFile = path + @"\Informe\Informe.tex";
+            string athePathTempMain = path + @"\Informe\temp.tex";
+
+            using (StreamWriter outputFile = File.AppendText(athePathTempMain))
+            {
+                using (StreamReader virdpooRead = File.OpenText(athePathMainFile))
+                {
+                    string line;
+                    while ((line = virdpooRead.ReadLine()) != null)
+                    {
+                        /* File header begin io fold*/
+                        if (line.Contains(@"%\section{" + name + @"}")) 
+                        {
+                            line = virdpooRead.ReadLine();
+                            line = virdpooRead.ReadLine();
+                        }
+                        else
+                        {
+                            outputFile.WriteLine(line);
+                        }
+                    }
+                }
+            }
+            File.Delete(athePathMainFile);
+            File.Move(athePathTempMain, athePathMainFile);
+            return true;
+        }
+        return false;
+    }
+
+    public string[] GetFolders()
+    {
+        return folders.ToArray();
+    }
+
+    public bool CheckExistance(string name_)
+    {
+        string atePath = path + @"\" + name_;
+        if(folders.IndexOf(atePath) == -1)
+        {
+            return false;
+        }
+        return true;
+    }
+
+    public bool GetFolderState(string name)
+    {
+        string atePath = path + @"\" + name;
+        int indx = folders.IndexOf(atePath);
+        return (indx != -1 && beginState[indx]);
+    }
+
+    public bool SetSectionName(string selected, string sectName)
+    {
+        string atePath = path + @"\" + selected;
+        string foldLine = @"\input{../" + selected + "/" + selected  + ".tex}";
+        string unfolLine = @"\section{" + sectName + "}";
+        int indx = folders.IndexOf(atePath);
+
+        if (indx != -1  && beginState[indx])
+        {
+            string athePathMainFile = path + @"\Informe\Informe.tex";
+            string athePathTempMain = path + @"\Informe\tempI.tex";
+
+            using (StreamWriter outputFile = File.AppendText(athePathTempMain))
+            {
+                using (StreamReader virdpooRead = File.OpenText(athePathMainFile))
+                {
+                    string thePrevLine = virdpooRead.ReadLine();
+                    string aLine = "";
+                    while (thePrevLine != null && (aLine = virdpooRead.ReadLine()) != null)
+                    {
+                        if (aLine.Contains("%" + foldLine))
+                        {
+                            outputFile.WriteLine("%" + unfolLine); /*The change*/
+                        }
+                        else if (aLine.Contains(foldLine))
+                        {
+                            outputFile.WriteLine(unfolLine); /* The change */
+                        }
+                        else
+                        {
+                            outputFile.WriteLine(thePrevLine);
+                        }
+                        thePrevLine = aLine;
+                    }
+                    outputFile.WriteLine(thePrevLine); /* Last line */
+                }
+            }
+            File.Delete(athePathMainFile);
+            File.Move(athePathTempMain, athePathMainFile);
+            return true;
+        }
+        return false;
+    }
+
+    public void SincOrders()
+    {
+        using (StreamReader virdpooRead = File.OpenText(path + @"\Informe\Informe.tex"))
+        {
+            string line = "";
+            int count = 0;
+            while ((line = virdpooRead.ReadLine()) != null)
+            {
+                if(line.Contains("../") && line.Contains(".tex"))
+                {
+                    foreach(var a in folders)
+                    {
+                        string aa = a.Substring(path.Length + 1);
+                        if(line.Contains(aa))
+                        {
+                            GameObject.Find("Canvas/Search Panel/Panel/" + aa).GetComponent<Transform>().transform.SetSiblingIndex(count++);
+                        }
+                    }
+                }
+            }
+            virdpooRead.Close();
+        }
+    }
+
+    public bool MoveSectionDown(string sectName)
+    {
+        int indx = folders.IndexOf(path + @"\" + sectName);
+
+        if (indx != -1  && beginState[indx])
+        {
+            string athePathMainFile = path + @"\Informe\Informe.tex";
+            string athePathTempMain = path + @"\Informe\tempI.tex";
+
+            using (StreamWriter outputFile = File.AppendText(athePathTempMain))
+            {
+                using (StreamReader virdpooRead = File.OpenText(athePathMainFile))
+                {
+                    string thePrevLine = virdpooRead.ReadLine();
+                    string aLine = "";
+                    while (thePrevLine != null && (aLine = virdpooRead.ReadLine()) != null)
+                    {
+                        if (aLine.Contains(".tex") && aLine.Contains(sectName))
+                        {
+                            string line = virdpooRead.ReadLine();
+                            line = virdpooRead.ReadLine();
+
+                            outputFile.WriteLine(line); /*change line*/
+                            line = virdpooRead.ReadLine();
+                            outputFile.WriteLine(line); /*change line*/
+                            line = virdpooRead.ReadLine();
+                            outputFile.WriteLine(line); /*change line*/
+                            
+                            outputFile.WriteLine(thePrevLine);
+                            outputFile.WriteLine(aLine + "\n");
+                            
+                            aLine = virdpooRead.ReadLine();
+                        }else
+                        {
+                            outputFile.WriteLine(thePrevLine);
+                        }
+                        thePrevLine = aLine;
+                    }
+                    outputFile.WriteLine(thePrevLine); /* Last line */
+                }
+            }
+            File.Delete(athePathMainFile);
+            File.Move(athePathTempMain, athePathMainFile);
+            return true;
+        }
+        return false;
+    }
+}
