@@ -18,7 +18,7 @@ public class FileManager : MonoBehaviour
 
     public bool SetPath(string path_)
     {
-        if(Directory.Exists(path_+ @"\Informe") && Directory.Exists(path_ + @"\Ejercicio-N"))
+        if(Directory.Exists(Path.Combine(path_, "Informe")) && Directory.Exists(Path.Combine(path_, "Ejercicio-N")))
         {
             path = path_;
             folders.Clear();
@@ -58,9 +58,9 @@ public class FileManager : MonoBehaviour
 
     private bool CheckValidFolder(string dummy)
     {
-        string ignore1 = path + @"\.idea";
-        string ignore2 = path + @"\Informe";
-        string ignore3 = path + @"\Ejercicio-N";
+        string ignore1 = Path.Combine(path, ".idea");
+        string ignore2 = Path.Combine(path, "Informe");
+        string ignore3 = Path.Combine(path, "Ejercicio-N");
 
         if(dummy == ignore1 || dummy == ignore2 || dummy == ignore3)
         {
@@ -71,7 +71,7 @@ public class FileManager : MonoBehaviour
 
     public bool SetBeginDocOn(string name_)
     {
-        string atePath = path + @"\" + name_;
+        string atePath = Path.Combine(path, name_);
         int indx = folders.IndexOf(atePath);
         if(indx != -1  && !beginState[indx])
         {
@@ -114,8 +114,8 @@ public class FileManager : MonoBehaviour
 
             beginState[indx] = true;
 
-            string athePathMainFile = path + @"\Informe\Informe.tex";
-            string athePathTempMain = path + @"\Informe\tempI.tex";
+            string athePathMainFile = Path.Combine(path, "Informe", "Informe.tex");
+            string athePathTempMain = Path.Combine(path, "Informe", "tempI.tex");
 
             using (StreamWriter outputFile = File.AppendText(athePathTempMain))
             {
@@ -155,7 +155,7 @@ public class FileManager : MonoBehaviour
 
     public bool SetBeginDocOff(string name_)
     {
-        string atePath = path + @"\" + name_;
+        string atePath = Path.Combine(path, name_);
         int indx = folders.IndexOf(atePath);
         if (indx != -1  && beginState[indx])
         {
@@ -196,8 +196,8 @@ public class FileManager : MonoBehaviour
 
             beginState[indx] = false;
 
-            string athePathMainFile = path + @"\Informe\Informe.tex";
-            string athePathTempMain = path + @"\Informe\tempI.tex";
+            string athePathMainFile = Path.Combine(path, "Informe", "Informe.tex");
+            string athePathTempMain = Path.Combine(path, "Informe", "tempI.tex");
 
             using (StreamWriter outputFile = File.AppendText(athePathTempMain))
             {
@@ -236,27 +236,27 @@ public class FileManager : MonoBehaviour
 
     public bool CreateNewSection(string name)
     {
-        if(!Directory.Exists(path+ @"\" + name))
+        if(!Directory.Exists(Path.Combine(path, name)))
         {
-            Directory.CreateDirectory(path+ @"\" + name);
-            Directory.CreateDirectory(path+ @"\" + name + @"\Imagenes"+name);
+            Directory.CreateDirectory(Path.Combine(path, name));
+            Directory.CreateDirectory(Path.Combine(path, name, "Imagenes" + name));
 
-            string atePath = path + @"\Ejercicio-N\Ejercicio-N.tex";
-            string atePathImg = path + @"\Ejercicio-N\ImagenesEjercicioN\pend.jpg"; /* Base test folder*/
+            string atePath = Path.Combine(path, "Ejercicio-N", "Ejercicio-N.tex");
+            string atePathImg = Path.Combine(path, "Ejercicio-N", "ImagenesEjercicioN", "pend.jpg"); /* Base test folder*/
 
-            string atePathIn = path + @"\" + name + @"\"+name+".tex";
-            string atePathImgIn = path + @"\" + name + @"\Imagenes" + name + @"\pend.jpg";
+            string atePathIn = Path.Combine(path, name, name + ".tex");
+            string atePathImgIn = Path.Combine(path, name, "Imagenes" + name, "pend.jpg");
 
             File.Copy(atePath, atePathIn);
             File.Copy(atePathImg, atePathImgIn);
 
-            folders.Add(path + @"\" + name);
+            folders.Add(Path.Combine(path, name));
             beginState.Add(true);
 
             /* Edit preamble of main file*/
 
-            string atePathPreamble = path + @"\Informe\Header.tex";
-            string athePathTempPrm = path + @"\Informe\temp.tex";
+            string atePathPreamble = Path.Combine(path, "Informe", "Header.tex");
+            string athePathTempPrm = Path.Combine(path, "Informe", "temp.tex");
 
             using (StreamWriter outputFile = File.AppendText(athePathTempPrm))
             {
@@ -282,8 +282,8 @@ public class FileManager : MonoBehaviour
 
             /* Edit main document*/
 
-            string athePathMainFile = path + @"\Informe\Informe.tex";
-            string athePathTempMain = path + @"\Informe\temp.tex";
+            string athePathMainFile = Path.Combine(path, "Informe", "Informe.tex");
+            string athePathTempMain = Path.Combine(path, "Informe", "temp.tex");
 
             using (StreamWriter outputFile = File.AppendText(athePathTempMain))
             {
@@ -317,17 +317,17 @@ public class FileManager : MonoBehaviour
 
     public bool DeleteSection(string name)
     {
-        if (Directory.Exists(path + @"\" + name))
+        if (Directory.Exists(Path.Combine(path, name)))
         {
-            int indx = folders.IndexOf(path + @"\" + name);
+            int indx = folders.IndexOf(Path.Combine(path, name));
             folders.RemoveRange(indx,1);
             beginState.RemoveRange(indx,1);
 
-            Directory.Delete(path + @"\" + name,true);
+            Directory.Delete(Path.Combine(path, name),true);
 
             /* Edit preamble of main file*/
-            string atePathPreamble = path + @"\Informe\Header.tex";
-            string athePathTempPrm = path + @"\Informe\temp.tex";
+            string atePathPreamble = Path.Combine(path, "Informe", "Header.tex");
+            string athePathTempPrm = Path.Combine(path, "Informe", "temp.tex");
 
             using (StreamWriter outputFile = File.AppendText(athePathTempPrm))
             {
@@ -359,8 +359,8 @@ public class FileManager : MonoBehaviour
             File.Move(athePathTempPrm, atePathPreamble);
 
             /* Edit main document*/
-            string athePathMainFile = path + @"\Informe\Informe.tex";
-            string athePathTempMain = path + @"\Informe\temp.tex";
+            string athePathMainFile = Path.Combine(path, "Informe", "Informe.tex");
+            string athePathTempMain = Path.Combine(path, "Informe", "temp.tex");
 
             using (StreamWriter outputFile = File.AppendText(athePathTempMain))
             {
@@ -396,7 +396,7 @@ public class FileManager : MonoBehaviour
 
     public bool CheckExistance(string name_)
     {
-        string atePath = path + @"\" + name_;
+        string atePath = Path.Combine(path, name_);
         if(folders.IndexOf(atePath) == -1)
         {
             return false;
@@ -406,22 +406,22 @@ public class FileManager : MonoBehaviour
 
     public bool GetFolderState(string name)
     {
-        string atePath = path + @"\" + name;
+        string atePath = Path.Combine(path, name);
         int indx = folders.IndexOf(atePath);
         return (indx != -1 && beginState[indx]);
     }
 
     public bool SetSectionName(string selected, string sectName)
     {
-        string atePath = path + @"\" + selected;
+        string atePath = Path.Combine(path, selected);
         string foldLine = @"\input{../" + selected + "/" + selected  + ".tex}";
         string unfolLine = @"\section{" + sectName + "}";
         int indx = folders.IndexOf(atePath);
 
         if (indx != -1  && beginState[indx])
         {
-            string athePathMainFile = path + @"\Informe\Informe.tex";
-            string athePathTempMain = path + @"\Informe\tempI.tex";
+            string athePathMainFile = Path.Combine(path, "Informe", "Informe.tex");
+            string athePathTempMain = Path.Combine(path, "Informe", "tempI.tex");
 
             using (StreamWriter outputFile = File.AppendText(athePathTempMain))
             {
@@ -457,7 +457,7 @@ public class FileManager : MonoBehaviour
 
     public void SincOrders()
     {
-        using (StreamReader virdpooRead = File.OpenText(path + @"\Informe\Informe.tex"))
+        using (StreamReader virdpooRead = File.OpenText(Path.Combine(path, "Informe", "Informe.tex")))
         {
             string line = "";
             int count = 0;
@@ -481,12 +481,12 @@ public class FileManager : MonoBehaviour
 
     public bool MoveSectionDown(string sectName)
     {
-        int indx = folders.IndexOf(path + @"\" + sectName);
+        int indx = folders.IndexOf(Path.Combine(path, sectName));
 
         if (indx != -1  && beginState[indx])
         {
-            string athePathMainFile = path + @"\Informe\Informe.tex";
-            string athePathTempMain = path + @"\Informe\tempI.tex";
+            string athePathMainFile = Path.Combine(path, "Informe", "Informe.tex");
+            string athePathTempMain = Path.Combine(path, "Informe", "tempI.tex");
 
             using (StreamWriter outputFile = File.AppendText(athePathTempMain))
             {
