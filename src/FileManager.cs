@@ -46,7 +46,7 @@ public class FileManager : MonoBehaviour
         string line;
         while ((line = virdpooRead.ReadLine()) != null)
         {
-            if (line.Contains("begin{document}"))
+            if (line.TrimStart().StartsWith(begin))
             {
                 virdpooRead.Close();
                 return true;

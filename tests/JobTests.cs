@@ -84,10 +84,13 @@ public class JobTests
     public void SelectShowsNameAndState()
     {
         Open(MakeReport("A", "B"));
+        File.WriteAllText(Path.Combine(report, "B", "B.tex"), Section.Replace("\\begin", "%\\begin"));
+        Open(report);
 
         string screen = Run("click Canvas/Search Panel/Panel/A/FolderButton");
         Assert.Contains("Selected: A\n", screen);
         Assert.Contains("State: Standalone mode.\n", screen);
+        Assert.Contains("State: Attached to Inform.\n", Run("click Canvas/Search Panel/Panel/B/FolderButton"));
     }
 
     [Fact]
@@ -170,6 +173,17 @@ public class JobTests
         Assert.Contains("State: Standalone mode.\n", Run("click Canvas/Data/Switch"));
         Assert.Equal(Section, Read("A", "A.tex"));
         Assert.Contains("\n%\\section{A}\n%\\input{../A/A.tex}\n", Read("Informe", "Informe.tex"));
+    }
+
+    [Fact]
+    public void AttachedSectionStaysAttachedWhenOpenedAgain()
+    {
+        Open(MakeReport("A"));
+        Run("click Canvas/Search Panel/Panel/A/FolderButton", "click Canvas/Data/Switch");
+
+        Open(report);
+
+        Assert.Contains("State: Attached to Inform.\n", Run("click Canvas/Search Panel/Panel/A/FolderButton"));
     }
 
     [Fact]
