@@ -65,6 +65,7 @@ public class GameManager : MonoBehaviour
         if (Field.text != "" && validFolder && !fm.CheckExistance(Field.text))
         {
             fm.CreateNewSection(Field.text);
+            folders = fm.GetFolders();
             FolderAdded(Field.text);
             Field.text = "";
         }
@@ -86,6 +87,7 @@ public class GameManager : MonoBehaviour
         if (selected != "")
         {
             fm.DeleteSection(selected);
+            folders = fm.GetFolders();
             GameObject.Find("Canvas/Data/Selected").GetComponent<TextMeshProUGUI>().text = "No section selected";
 
             Destroy(GameObject.Find("Canvas/Search Panel/Panel/" + selected).gameObject);

@@ -141,6 +141,9 @@ public class JobTests
         Assert.DoesNotContain("B", Read("Informe", "Informe.tex"));
         Assert.Equal(new[] { "A", "C" }, Rows());
         Assert.Contains("Selected: No section selected\n", screen);
+
+        Run("click Canvas/Search Panel/Panel/C/Down");
+        Assert.EndsWith("%\\section{C}\n%\\input{../C/C.tex}\n\n\\end{document}\n", Read("Informe", "Informe.tex"));
     }
 
     [Fact]
@@ -198,6 +201,18 @@ public class JobTests
         Run("click Canvas/StandaloneAll");
         Assert.Equal(Section, Read("A", "A.tex"));
         Assert.Contains("%\\section{B}\n%\\input{../B/B.tex}\n", Read("Informe", "Informe.tex"));
+    }
+
+    [Fact]
+    public void AttachAllReachesSectionAddedAfterOpening()
+    {
+        Open(MakeReport("A"));
+
+        string screen = Run("type Canvas/Field N", "click Canvas/Add", "click Canvas/Search Panel/Panel/N/FolderButton", "click Canvas/AttachAll");
+
+        Assert.Contains("\\section{N}\n\\input{../N/N.tex}\n", Read("Informe", "Informe.tex"));
+        Assert.Contains("%\\begin{document}", Read("N", "N.tex"));
+        Assert.Contains("State: Attached to Inform.\n", screen);
     }
 
     [Fact]
