@@ -219,7 +219,7 @@ namespace UnityEngine
 
         private static IEnumerable<GameObject> Active(IEnumerable<Transform> level)
         {
-            return level.Where(t => t.gameObject.activeSelf).SelectMany(t => Active(t.children).Prepend(t.gameObject)).ToList();
+            return level.Where(t => t.gameObject.activeSelf).SelectMany(t => Active(t.children).Prepend(t.gameObject));
         }
 
         private static void Call(MonoBehaviour script, string method)

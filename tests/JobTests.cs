@@ -7,7 +7,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests
+public class JobTests : IDisposable
 {
     private const string Section = "\\input{../Informe/Header.tex}\n\n\\begin{document}\n\nTexto.\n\\end{document}\n";
     private readonly string report = Directory.CreateTempSubdirectory("report").FullName;
@@ -29,6 +29,11 @@ public class JobTests
             File.WriteAllText(Path.Combine(report, s, s + ".tex"), Section);
         }
         return report;
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(report, true);
     }
 
     private static string Open(string path)
@@ -220,7 +225,7 @@ public class JobTests
     {
         Program.BuildScene();
 
-        Assert.Contains("Menu Panel (0, 300, 0)\n", Run("foo"));
+        Assert.Contains("Menu Panel (0, 300, 0)\n", Program.Screen());
         Assert.Contains("Menu Panel (0, 0, 0)\n", Run("click Canvas/Menu"));
         Assert.Contains("Menu Panel (0, 300, 0)\n", Run("click Canvas/Menu"));
     }
