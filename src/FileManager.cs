@@ -62,7 +62,7 @@ public class FileManager : MonoBehaviour
         string ignore2 = Path.Combine(path, "Informe");
         string ignore3 = Path.Combine(path, "Ejercicio-N");
 
-        if(dummy == ignore1 || dummy == ignore2 || dummy == ignore3)
+        if(dummy == ignore1 || dummy == ignore2 || dummy == ignore3 || !File.Exists(dummy + dummy.Substring(path.Length) + ".tex"))
         {
             return false;
         }
@@ -366,20 +366,23 @@ public class FileManager : MonoBehaviour
             {
                 using (StreamReader virdpooRead = File.OpenText(athePathMainFile))
                 {
+                    string thePrevLine = virdpooRead.ReadLine();
                     string line;
-                    while ((line = virdpooRead.ReadLine()) != null)
+                    while (thePrevLine != null && (line = virdpooRead.ReadLine()) != null)
                     {
                         /* File header begin io fold*/
-                        if (line.Contains(@"%\section{" + name + @"}")) 
+                        if (line.Contains(@"\input{../" + name + "/" + name + ".tex}")) 
                         {
                             line = virdpooRead.ReadLine();
                             line = virdpooRead.ReadLine();
                         }
                         else
                         {
-                            outputFile.WriteLine(line);
+                            outputFile.WriteLine(thePrevLine);
                         }
+                        thePrevLine = line;
                     }
+                    outputFile.WriteLine(thePrevLine); /* Last line */
                 }
             }
             File.Delete(athePathMainFile);
@@ -418,7 +421,7 @@ public class FileManager : MonoBehaviour
         string unfolLine = @"\section{" + sectName + "}";
         int indx = folders.IndexOf(atePath);
 
-        if (indx != -1  && beginState[indx])
+        if (indx != -1)
         {
             string athePathMainFile = Path.Combine(path, "Informe", "Informe.tex");
             string athePathTempMain = Path.Combine(path, "Informe", "tempI.tex");
@@ -468,7 +471,7 @@ public class FileManager : MonoBehaviour
                     foreach(var a in folders)
                     {
                         string aa = a.Substring(path.Length + 1);
-                        if(line.Contains(aa))
+                        if(line.Contains("/" + aa + ".tex"))
                         {
                             GameObject.Find("Canvas/Search Panel/Panel/" + aa).GetComponent<Transform>().transform.SetSiblingIndex(count++);
                         }
@@ -483,7 +486,7 @@ public class FileManager : MonoBehaviour
     {
         int indx = folders.IndexOf(Path.Combine(path, sectName));
 
-        if (indx != -1  && beginState[indx])
+        if (indx != -1)
         {
             string athePathMainFile = Path.Combine(path, "Informe", "Informe.tex");
             string athePathTempMain = Path.Combine(path, "Informe", "tempI.tex");
@@ -496,21 +499,25 @@ public class FileManager : MonoBehaviour
                     string aLine = "";
                     while (thePrevLine != null && (aLine = virdpooRead.ReadLine()) != null)
                     {
-                        if (aLine.Contains(".tex") && aLine.Contains(sectName))
+                        if (aLine.Contains(".tex") && aLine.Contains("/" + sectName + ".tex"))
                         {
                             string line = virdpooRead.ReadLine();
                             line = virdpooRead.ReadLine();
 
-                            outputFile.WriteLine(line); /*change line*/
-                            line = virdpooRead.ReadLine();
-                            outputFile.WriteLine(line); /*change line*/
-                            line = virdpooRead.ReadLine();
-                            outputFile.WriteLine(line); /*change line*/
+                            if (line != end) /* The last section stays before the end*/
+                            {
+                                outputFile.WriteLine(line); /*change line*/
+                                line = virdpooRead.ReadLine();
+                                outputFile.WriteLine(line); /*change line*/
+                                line = virdpooRead.ReadLine();
+                                outputFile.WriteLine(line); /*change line*/
+                                line = virdpooRead.ReadLine();
+                            }
                             
                             outputFile.WriteLine(thePrevLine);
                             outputFile.WriteLine(aLine + "\n");
                             
-                            aLine = virdpooRead.ReadLine();
+                            aLine = line;
                         }else
                         {
                             outputFile.WriteLine(thePrevLine);

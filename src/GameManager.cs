@@ -43,10 +43,13 @@ public class GameManager : MonoBehaviour
                 }
                 fm.SincOrders();
 
-                Transform triste = GameObject.Find("Canvas/Search Panel/Panel/").GetComponent<Transform>().transform.GetChild(0);
-                triste.Find("Up").GetComponent<Button>().gameObject.SetActive(false);
-                triste.Find("Down").GetComponent<Button>().gameObject.SetActive(false);
-                triste.Find("Panel").GetComponent<Image>().color = new Color(0, 0, 0, 0);
+                if (folders.Length != 0)
+                {
+                    Transform triste = GameObject.Find("Canvas/Search Panel/Panel/").GetComponent<Transform>().transform.GetChild(0);
+                    triste.Find("Up").GetComponent<Button>().gameObject.SetActive(false);
+                    triste.Find("Down").GetComponent<Button>().gameObject.SetActive(false);
+                    triste.Find("Panel").GetComponent<Image>().color = new Color(0, 0, 0, 0);
+                }
             }
             else
             {

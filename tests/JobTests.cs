@@ -66,18 +66,23 @@ public class JobTests : IDisposable
     [Fact]
     public void OpenListsSectionsInInformeOrder()
     {
-        string screen = Open(MakeReport("B", "C", "A"));
+        MakeReport("B", "C", "A", "B1");
+        Directory.CreateDirectory(Path.Combine(report, ".git", "objects"));
+        string screen = Open(report);
 
         Assert.Contains("Path: Current folder: " + report + "\n", screen);
-        Assert.Equal(new[] { "B", "C", "A" }, Rows());
+        Assert.Equal(new[] { "B", "C", "A", "B1" }, Rows());
         Assert.Null(GameObject.Find("Canvas/Search Panel/Panel/B/Up"));
         Assert.Null(GameObject.Find("Canvas/Search Panel/Panel/B/Down"));
         Assert.NotNull(GameObject.Find("Canvas/Search Panel/Panel/C/Down"));
     }
 
     [Fact]
-    public void OpenWithoutTemplateShowsNoValidPath()
+    public void OpenEmptyReportOrOneWithoutTemplate()
     {
+        Assert.Contains("Path: Current folder: " + MakeReport() + "\n", Open(report));
+        Assert.Empty(Rows());
+
         MakeReport("A");
         Directory.Delete(Path.Combine(report, "Ejercicio-N"), true);
 
@@ -132,6 +137,9 @@ public class JobTests : IDisposable
         Run("click Canvas/Search Panel/Panel/B/FolderButton", "type Canvas/Data/SectionNameField Nuevo título", "click Canvas/Data/Rename");
 
         Assert.Contains("%\\section{A}\n%\\input{../A/A.tex}\n\n%\\section{Nuevo título}\n%\\input{../B/B.tex}\n", Read("Informe", "Informe.tex"));
+
+        Run("click Canvas/Data/Switch", "type Canvas/Data/SectionNameField Otro", "click Canvas/Data/Rename");
+        Assert.Contains("\n\\section{Otro}\n\\input{../B/B.tex}\n", Read("Informe", "Informe.tex"));
     }
 
     [Fact]
@@ -139,7 +147,7 @@ public class JobTests : IDisposable
     {
         Open(MakeReport("A", "B", "C"));
 
-        string screen = Run("click Canvas/Search Panel/Panel/B/FolderButton", "click Canvas/Data/Delete");
+        string screen = Run("click Canvas/Search Panel/Panel/B/FolderButton", "type Canvas/Data/SectionNameField Otro", "click Canvas/Data/Rename", "click Canvas/Data/Delete");
 
         Assert.False(Directory.Exists(Path.Combine(report, "B")));
         Assert.Contains("\\graphicspath{{../Ejercicio-N/}{../A/}{../C/}}\n", Read("Informe", "Header.tex"));
@@ -149,6 +157,9 @@ public class JobTests : IDisposable
 
         Run("click Canvas/Search Panel/Panel/C/Down");
         Assert.EndsWith("%\\section{C}\n%\\input{../C/C.tex}\n\n\\end{document}\n", Read("Informe", "Informe.tex"));
+
+        Run("click Canvas/Search Panel/Panel/A/FolderButton", "click Canvas/Data/Switch", "click Canvas/Data/Delete");
+        Assert.Equal("\\input{Header.tex}\n\\begin{document}\n\n%\\section{C}\n%\\input{../C/C.tex}\n\n\\end{document}\n", Read("Informe", "Informe.tex"));
     }
 
     [Fact]
@@ -166,6 +177,23 @@ public class JobTests : IDisposable
         Run("click Canvas/Search Panel/Panel/C/Down", "click Canvas/Search Panel/Panel/C/Down");
         Assert.Equal(new[] { "A", "B", "C" }, Rows());
         Assert.EndsWith("%\\section{B}\n%\\input{../B/B.tex}\n\n%\\section{C}\n%\\input{../C/C.tex}\n\n\\end{document}\n", Read("Informe", "Informe.tex"));
+    }
+
+    [Fact]
+    public void MoveKeepsLastEntryBeforeEndAndMovesAttachedByWholeName()
+    {
+        MakeReport("A", "B", "C", "B1", "D");
+        Directory.CreateDirectory(Path.Combine(report, "Z"));
+        File.WriteAllText(Path.Combine(report, "Z", "Z.tex"), Section);
+        Open(report);
+        Run("click Canvas/AttachAll");
+        string informe = Read("Informe", "Informe.tex");
+
+        Run("click Canvas/Search Panel/Panel/D/Down");
+        Assert.Equal(informe, Read("Informe", "Informe.tex"));
+
+        Run("click Canvas/Search Panel/Panel/C/Up");
+        Assert.Contains("\\section{C}\n\\input{../C/C.tex}\n\n\\section{B}\n\\input{../B/B.tex}\n\n\\section{B1}\n\\input{../B1/B1.tex}\n\n\\section{D}\n", Read("Informe", "Informe.tex"));
     }
 
     [Fact]
