@@ -45,10 +45,10 @@ public class GameManager : MonoBehaviour
 
                 if (folders.Length != 0)
                 {
-                    Transform triste = GameObject.Find("Canvas/Search Panel/Panel/").GetComponent<Transform>().transform.GetChild(0);
-                    triste.Find("Up").GetComponent<Button>().gameObject.SetActive(false);
-                    triste.Find("Down").GetComponent<Button>().gameObject.SetActive(false);
-                    triste.Find("Panel").GetComponent<Image>().color = new Color(0, 0, 0, 0);
+                    Transform firstRow = GameObject.Find("Canvas/Search Panel/Panel/").transform.GetChild(0);
+                    firstRow.Find("Up").gameObject.SetActive(false);
+                    firstRow.Find("Down").gameObject.SetActive(false);
+                    firstRow.Find("Panel").GetComponent<Image>().color = new Color(0, 0, 0, 0);
                 }
             }
             else
@@ -93,7 +93,7 @@ public class GameManager : MonoBehaviour
             folders = fm.GetFolders();
             GameObject.Find("Canvas/Data/Selected").GetComponent<TextMeshProUGUI>().text = "No section selected";
 
-            Destroy(GameObject.Find("Canvas/Search Panel/Panel/" + selected).gameObject);
+            Destroy(GameObject.Find("Canvas/Search Panel/Panel/" + selected));
             selected = "";
 
         }
@@ -117,8 +117,8 @@ public class GameManager : MonoBehaviour
         int indx = go.transform.GetSiblingIndex();
         if (indx > 1)
         {
-            var a = GameObject.Find("Canvas/Search Panel/Panel/").GetComponent<Transform>().transform.GetChild(indx-1);
-            fm.MoveSectionDown(a.name);
+            var prevRow = GameObject.Find("Canvas/Search Panel/Panel/").transform.GetChild(indx-1);
+            fm.MoveSectionDown(prevRow.name);
             go.transform.SetSiblingIndex(indx - 1);
         }
     }
