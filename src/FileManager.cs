@@ -56,13 +56,13 @@ public class FileManager : MonoBehaviour
         return false;
     }
 
-    private bool CheckValidFolder(string dummy)
+    private bool CheckValidFolder(string folder)
     {
         string ignore1 = Path.Combine(path, ".idea");
         string ignore2 = Path.Combine(path, "Informe");
         string ignore3 = Path.Combine(path, "Ejercicio-N");
 
-        if(dummy == ignore1 || dummy == ignore2 || dummy == ignore3 || !File.Exists(dummy + dummy.Substring(path.Length) + ".tex"))
+        if(folder == ignore1 || folder == ignore2 || folder == ignore3 || !File.Exists(folder + folder.Substring(path.Length) + ".tex"))
         {
             return false;
         }
@@ -339,12 +339,12 @@ public class FileManager : MonoBehaviour
                         /* File header begin io fold*/
                         if (line.Contains("graphicspath"))
                         {
-                            string[] victoria = new string[] { "{../" + name + "/}" };
+                            string[] separator = new string[] { "{../" + name + "/}" };
                             string result = "";
 
-                            foreach (string aa in line.Split(victoria,StringSplitOptions.None))
+                            foreach (string part in line.Split(separator,StringSplitOptions.None))
                             {
-                                result += aa;
+                                result += part;
                             }
                             outputFile.WriteLine(result); /* Fold file*/
                         }
@@ -468,12 +468,12 @@ public class FileManager : MonoBehaviour
             {
                 if(line.Contains("../") && line.Contains(".tex"))
                 {
-                    foreach(var a in folders)
+                    foreach(var folder in folders)
                     {
-                        string aa = a.Substring(path.Length + 1);
-                        if(line.Contains("/" + aa + ".tex"))
+                        string folderName = folder.Substring(path.Length + 1);
+                        if(line.Contains("/" + folderName + ".tex"))
                         {
-                            GameObject.Find("Canvas/Search Panel/Panel/" + aa).GetComponent<Transform>().transform.SetSiblingIndex(count++);
+                            GameObject.Find("Canvas/Search Panel/Panel/" + folderName).transform.SetSiblingIndex(count++);
                         }
                     }
                 }
